@@ -127,6 +127,7 @@ namespace Triggerun
                 HasPatcherUpdate = true;
             }
 
+            Build.Content = servers.Build;
             server.ItemsSource = servers.Servers;
             server.SelectedIndex = 0;
 
