@@ -55,6 +55,7 @@ namespace Triggerun
                 MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK);
                 output.Content = "Connection Error: Restart Launcher";
                 login.IsEnabled = false;
+                return;
             }
 
             if (username.Text != "")
@@ -146,12 +147,12 @@ namespace Triggerun
                 Banner2.Source = new BitmapImage(new Uri(servers.Banner2URI));
             }
 
-            MakeUpdates();
+            await MakeUpdates();
 
             return true;
         }
 
-        public void MakeUpdates()
+        public async Task MakeUpdates()
         {
             var UpdaterVersion = servers.Last_Updater;
             var LauncherAssembly = servers.Last_Launcher;
@@ -177,7 +178,7 @@ namespace Triggerun
 
                         try
                         {
-                            webClient.DownloadFileAsync(RemoteFile, LocalFile);
+                            await webClient.DownloadFileTaskAsync(RemoteFile, LocalFile);
                             TriggerRun.Properties.Settings.Default.lastUpdater = UpdaterVersion;
                         }
                         catch (Exception ex)
@@ -226,7 +227,7 @@ namespace Triggerun
             var json = await response.Content.ReadAsStringAsync();
             var resultAuth = JsonConvert.DeserializeObject<TrigLauncher>(json);
 
-            if ((!response.IsSuccessStatusCode) && (resultAuth.Detail != null))
+            if (!response.IsSuccessStatusCode)
             {
                 loginErrorReturn.Content = resultAuth.Detail;
                 password.Clear();
@@ -328,7 +329,7 @@ namespace Triggerun
 
         private void Banner1_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (servers.Banner1URL.Length > 0)
+            if (servers?.Banner1URL.Length > 0 && IsWebLink(servers.Banner1URL))
             {
                 System.Diagnostics.Process.Start(servers.Banner1URL);
             }
@@ -336,10 +337,15 @@ namespace Triggerun
 
         private void Banner2_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (servers.Banner2URL.Length > 0)
+            if (servers?.Banner2URL.Length > 0 && IsWebLink(servers.Banner2URL))
             {
                 System.Diagnostics.Process.Start(servers.Banner2URL);
             }
+        }
+
+        private static bool IsWebLink(string link)
+        {
+            return Uri.TryCreate(link, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
         }
 
         private void ForgotPass_MouseDown(object sender, MouseButtonEventArgs e)
@@ -444,7 +450,7 @@ namespace Triggerun
             var json = await response.Content.ReadAsStringAsync();
             var resultAuth = JsonConvert.DeserializeObject<TrigLauncher>(json);
 
-            if ((!response.IsSuccessStatusCode) && (resultAuth.Detail != null))
+            if (!response.IsSuccessStatusCode)
             {
                 userErrorReturn.Visibility = Visibility.Hidden;
                 passwordErrorReturn.Visibility = Visibility.Hidden;
