@@ -102,9 +102,7 @@ namespace TriggerRun
             {
                 foreach (ManagementObject queryObj in mos.Get())
                 {
-                    _ = queryObj["Architecture"];
                     description = queryObj["Caption"];
-                    _ = queryObj["Family"];
                     processorId = queryObj["ProcessorId"];
                 }
 
