@@ -124,9 +124,9 @@ namespace TriggerRun
             try
             {
                 ManagementObjectSearcher _managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
-                foreach (ManagementObject wmi_HD in _managementObjectSearcher.Get())
+                foreach (ManagementObject queryObj in _managementObjectSearcher.Get())
                 {
-                    motherboardId = wmi_HD["SerialNumber"].ToString();
+                    motherboardId = queryObj["SerialNumber"].ToString();
                 }
                 return motherboardId;
             }
@@ -146,9 +146,9 @@ namespace TriggerRun
             try
             {
                 ManagementObjectSearcher _managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_Bios");
-                foreach (ManagementObject wmi_HD in _managementObjectSearcher.Get())
+                foreach (ManagementObject queryObj in _managementObjectSearcher.Get())
                 {
-                    biosId = wmi_HD["SerialNumber"].ToString();
+                    biosId = queryObj["SerialNumber"].ToString();
                 }
                 return biosId;
             }
@@ -168,9 +168,9 @@ namespace TriggerRun
             try
             {
                 ManagementObjectSearcher _managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct");
-                foreach (ManagementObject wmi_HD in _managementObjectSearcher.Get())
+                foreach (ManagementObject queryObj in _managementObjectSearcher.Get())
                 {
-                    computerSystemId = wmi_HD["IdentifyingNumber"].ToString();
+                    computerSystemId = queryObj["IdentifyingNumber"].ToString();
                 }
                 return computerSystemId;
             }
